@@ -60,25 +60,25 @@ namespace BestWorkshopType
             if (wcb == null) wcb = Campaign.Current.GetCampaignBehavior<WorkshopsCampaignBehavior>();
 
             Workshop workshop = FindCurrentWorkshop(ConversationMission.OneToOneConversationAgent);
-            Settlement theCurrentSettlementOrSomething = workshop.Settlement;
-            Workshop[] theFantasticArrayOfJustTwoWorkshops = theCurrentSettlementOrSomething.GetComponent<Town>().Workshops;
+            Settlement settlement = workshop.Settlement;
+            Workshop[] workshops = settlement.GetComponent<Town>().Workshops;
             int indexOfCurrentWorkshop = -1;
-            for (int i = 0; i < theFantasticArrayOfJustTwoWorkshops.Length; i++)
+            for (int i = 0; i < workshops.Length; i++)
             {
-                if (theFantasticArrayOfJustTwoWorkshops[i] == workshop)
+                if (workshops[i] == workshop)
                 {
                     indexOfCurrentWorkshop = i;
                 }
             }
-            WorkshopType bestWorkshopTypeTypeThing = null;
-            string theThingToPutIntoTheDialogueTextVariablefromthisFunctionthatsOverlyHackey = "MOD_DONE_BROKED_ITSELF";
+            WorkshopType bestWorkshopType = null;
+            string workshopTypeName = "MOD_DONE_BROKED_ITSELF";
             if(indexOfCurrentWorkshop > -1)
             {
                 Type workshopBehaviorType = wcb.GetType();
-                bestWorkshopTypeTypeThing = (WorkshopType)workshopBehaviorType.InvokeMember("DecideBestWorkshopType", BindingFlags.InvokeMethod | BindingFlags.NonPublic | BindingFlags.Instance, null, wcb, new object[] { theCurrentSettlementOrSomething, indexOfCurrentWorkshop });
+                bestWorkshopType = (WorkshopType)workshopBehaviorType.InvokeMember("DecideBestWorkshopType", BindingFlags.InvokeMethod | BindingFlags.NonPublic | BindingFlags.Instance, null, wcb, new object[] { settlement, indexOfCurrentWorkshop });
             }
-            theThingToPutIntoTheDialogueTextVariablefromthisFunctionthatsOverlyHackey = bestWorkshopTypeTypeThing != null ? bestWorkshopTypeTypeThing.Name.ToString() : "NULL";
-            MBTextManager.SetTextVariable("WORKSHOPTYPE", theThingToPutIntoTheDialogueTextVariablefromthisFunctionthatsOverlyHackey, false);
+            workshopTypeName = bestWorkshopType != null ? bestWorkshopType.Name.ToString() : "NULL";
+            MBTextManager.SetTextVariable("WORKSHOPTYPE", workshopTypeName, false);
 
             return true;
         }
