@@ -23,11 +23,9 @@ namespace BestWorkshopType
 
         private void OnSessionLaunched(CampaignGameStarter gameStarterObject)
         {
-            CampaignGameStarter gameInitializer = gameStarterObject;
-
-            gameInitializer.AddPlayerLine("workshop_rd_1", "player_ask_questions2", "player_ask_best_workshop", "{=habaner0}What kind of workshop would work best here?", null, null, 101, null, null);
-            gameInitializer.AddDialogLine("workshop_rd_2", "player_ask_best_workshop", "player_show_best_workshop", "{=habaner1}From my understanding of the region and the current political climate, I think we'd make the most money as a {WORKSHOPTYPE}. That's just a guess though, not a promise!", new ConversationSentence.OnConditionDelegate(this.conversation_shopworker_tell_player_workshoptype_on_condition), null, 100, null);
-            gameInitializer.AddPlayerLine("workshop_rd_3", "player_show_best_workshop", "player_ask_questions", "{=rXbL9mhQ}I want to talk about other things.", null, null, 100, null, null);
+            gameStarterObject.AddPlayerLine("workshop_rd_1", "player_ask_questions2", "player_ask_best_workshop", "{=habaner0}What kind of workshop would work best here?", null, null, 101, null, null);
+            gameStarterObject.AddDialogLine("workshop_rd_2", "player_ask_best_workshop", "player_show_best_workshop", "{=habaner1}From my understanding of the region and the current political climate, I think we'd make the most money as a {WORKSHOPTYPE}. That's just a guess though, not a promise!", new ConversationSentence.OnConditionDelegate(this.conversation_shopworker_tell_player_workshoptype_on_condition), null, 100, null);
+            gameStarterObject.AddPlayerLine("workshop_rd_3", "player_show_best_workshop", "player_ask_questions", "{=rXbL9mhQ}I want to talk about other things.", null, null, 100, null, null);
 
         }
 
